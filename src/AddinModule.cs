@@ -57,6 +57,8 @@ namespace MelreRa
                     AddinModule_OnRibbonBeforeLoad);
                 this.AddinInitialize += new ADXEvents_EventHandler(
                     AddinModule_AddinInitialize);
+                this.AddinStartupComplete += new ADXEvents_EventHandler(
+                    AddinModule_AddinStartupComplete);
                 this.OnRibbonBeforeCreate += new ADXRibbonBeforeCreate_EventHandler(
                     this.AddinModule_OnRibbonBeforeCreate);
                 Logger.Instance.Info("Constructor Finished.");
@@ -735,6 +737,7 @@ namespace MelreRa
             try
             {
                 return thing.GetType().InvokeMember(propName, System.Reflection.BindingFlags.Public |
+                                                              System.Reflection.BindingFlags.Instance |
                                                               System.Reflection.BindingFlags.GetProperty |
                                                               System.Reflection.BindingFlags.GetField,
                                                               null, thing, new object[0]);
@@ -872,6 +875,7 @@ namespace MelreRa
                     Outlook._NameSpace rootNamespace = null;
                     rootNamespace = CurrentInstance.OutlookApp.GetNamespace("MAPI");
                     var outlook = rootNamespace.GetType().InvokeMember("MAPIOBJECT", System.Reflection.BindingFlags.Public |
+                                                              System.Reflection.BindingFlags.Instance |
                                                               System.Reflection.BindingFlags.GetProperty |
                                                               System.Reflection.BindingFlags.GetField,
                                                               null, rootNamespace,null);

@@ -180,7 +180,7 @@ namespace MelreRa
             {
                 Logger.Instance.Info("InstallDir={0}", installDir);
 
-                var folder = new System.IO.DirectoryInfo(installDir);
+                var folder = new System.IO.DirectoryInfo(System.IO.Path.GetDirectoryName(installDir));
                 foreach (var file in folder.GetFiles("*.log"))
                 {
                     try
@@ -247,7 +247,7 @@ namespace MelreRa
             {
                 Logger.Instance.Info("InstallDir={0}", installDir);
 
-                var folder = new System.IO.DirectoryInfo(installDir);
+                var folder = new System.IO.DirectoryInfo(logPath);
                 foreach (var file in folder.GetFiles("*.log"))
                 {
                     try

@@ -13,7 +13,15 @@ namespace MelreRa
         /// </summary>
         public static bool IsOutlookInstalled()
         {
-            var oltype = Type.GetTypeFromProgID("Outlook.Application");
+            // A lookup that throws (Mono has no COM) counts as not found, like an unknown ProgID.
+            Type oltype = null;
+            try
+            {
+                oltype = Type.GetTypeFromProgID("Outlook.Application");
+            }
+            catch
+            {
+            }
 
             if (oltype == null)
             {
