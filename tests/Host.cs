@@ -42,8 +42,12 @@ namespace MelreRa.Tests
             for (int i = 0; i < messages.Length; i++) File.WriteAllText(Path.Combine(Mailbox, i + ".eml"), messages[i].Replace("\n", "\r\n"));
             Outlook = new Outlook.Application(Mailbox, version + ".0.0.0", "user@example.com");
             Module = new AddinModule();
+            Logger.Instance.LogPath = Path.Combine(Mailbox, "log");
+            Logger.Instance.Initialize();
             Module.Connect(Outlook);
         }
+
+        public string Log { get { return File.ReadAllText(Path.Combine(Mailbox, "log", "ReportPhish_1.log")); } }
 
         public List<Outlook.Item> Inbox { get { return Outlook.Session.Inbox.Items; } }
 

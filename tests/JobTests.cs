@@ -15,6 +15,8 @@ namespace MelreRa.Tests
     /// <summary>One test for each job in JOBS.md, through the add-in as the example joins it.</summary>
     public class JobTests
     {
+        static readonly string OldLog = Path.Combine(Path.GetDirectoryName(typeof(InstallerCustomActions).Assembly.Location), "old.log");
+
         static InstallerCustomActions Installer(string licenseKey)
         {
             var context = new InstallContext();
@@ -27,8 +29,7 @@ namespace MelreRa.Tests
         public void InstallStoresTheKeyAndFactorySettingsWhenTheServerRefuses()
         {
             Keys.Reset();
-            var log = Path.Combine(Path.GetDirectoryName(typeof(InstallerCustomActions).Assembly.Location), "old.log");
-            File.WriteAllText(log, "");
+            File.WriteAllText(OldLog, "");
             using (var api = new Api())
             {
                 Installer("KEY-1").Install(new Hashtable());
@@ -38,7 +39,7 @@ namespace MelreRa.Tests
             Assert.Equal("KEY-1", Keys.Get(Registry.LocalMachine, "LicenseKey"));
             Assert.Equal("Phish Alert", Keys.Get(Registry.CurrentUser, "report_button_text"));
             Assert.Equal("False", Keys.Get(Registry.CurrentUser, "show_message_report_pst"));
-            Assert.False(File.Exists(log));
+            Assert.False(File.Exists(OldLog));
 
             Keys.Reset();
             var empty = Assert.Throws<Exception>(() => Installer("").Install(new Hashtable()));
@@ -53,6 +54,7 @@ namespace MelreRa.Tests
             var data = Path.Combine(profile, "AppData", "Roaming", "QuadaVia", "Phish Alert");
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("UserProfile", profile);
+            File.WriteAllText(OldLog, "");
             using (var api = new Api())
             {
                 var state = new Hashtable();
@@ -62,6 +64,7 @@ namespace MelreRa.Tests
             Assert.Null(Registry.CurrentUser.OpenSubKey(Keys.RegKey));
             Assert.Null(Registry.LocalMachine.OpenSubKey(Keys.RegKey));
             Assert.False(Directory.Exists(data));
+            Assert.False(File.Exists(OldLog));
             Directory.Delete(Path.GetDirectoryName(profile), true);
         }
 
@@ -87,6 +90,7 @@ namespace MelreRa.Tests
             using (var host = new Host("16", Host.Mail("Invoice")))
             {
                 Assert.NotNull(api.Last("addin/initialized"));
+                Assert.Contains("AddinModule_AddinStartupComplete invoked", host.Log);
                 Assert.Equal("Report It", host.Control<ADXRibbonButton>(Host.ExplorerButton).Caption);
                 Assert.Equal("Security", host.Control<ADXRibbonGroup>("adxRibbonGroup_bd8c038968324074810a4b490fcfd43e").Caption);
                 Assert.Equal("Security", host.Module.Parts<ADXOlExplorerCommandBar>().Single().CommandBarName);
@@ -129,6 +133,9 @@ namespace MelreRa.Tests
 
                 Assert.Equal(new[] { "Invalid Email" }, host.Report(1));
                 Assert.Single(host.Sent());
+
+                host.Outlook.ForwardingDisabled = true;
+                Assert.Equal(new[] { "Cannot forward email" }, host.Report(0));
             }
         }
 

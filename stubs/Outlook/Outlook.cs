@@ -16,7 +16,7 @@ namespace Microsoft.Office.Interop.Outlook
 
     public enum OlItemType { olMailItem = 0 }
 
-    public enum OlBodyFormat { olFormatPlain = 1, olFormatHTML = 2 }
+    public enum OlBodyFormat { olFormatHTML = 2 }
 
     public enum OlAttachmentType { olByValue = 1 }
 
@@ -26,6 +26,8 @@ namespace Microsoft.Office.Interop.Outlook
     {
         public string Version { get; protected set; }
         public _NameSpace Session { get; protected set; }
+        /// <summary>Forwarding is turned off in this installation: Forward gives null.</summary>
+        public bool ForwardingDisabled { get; set; }
         internal Explorer Explorer;
         internal Inspector Inspector;
 
@@ -251,6 +253,7 @@ namespace Microsoft.Office.Interop.Outlook
 
         public MailItem Forward()
         {
+            if (App.ForwardingDisabled) return null;
             var forward = New(App, "FW: " + Subject);
             forward.Body = Body;
             forward.HTMLBody = HTMLBody;
