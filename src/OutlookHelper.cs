@@ -15,13 +15,7 @@ namespace MelreRa
         {
             // A lookup that throws (Mono has no COM) counts as not found, like an unknown ProgID.
             Type oltype = null;
-            try
-            {
-                oltype = Type.GetTypeFromProgID("Outlook.Application");
-            }
-            catch
-            {
-            }
+            try { oltype = Type.GetTypeFromProgID("Outlook.Application"); } catch { }
 
             if (oltype == null)
             {
