@@ -96,9 +96,9 @@ namespace Microsoft.Office.Interop.Outlook
 
     public class Account { public string SmtpAddress { get; internal set; } }
 
-    public class Store { public bool IsConversationEnabled { get; set; } = true; }
+    public class Store { public bool IsConversationEnabled { get; } = true; }
 
-    public class View { public OlViewType ViewType { get; set; } }
+    public class View { public OlViewType ViewType { get; } }
 
     public class Folder
     {
