@@ -1,12 +1,15 @@
 // The hosts' part, for a run on this machine: what InstallUtil does with MelreRa.dll (install,
-// uninstall), and what Outlook does with the add-in (load it over a mailbox folder of .eml files
-// and pass on the user's actions, typed one a line on standard input).
+// uninstall), what regasm does with it (register, unregister), and what Outlook does with the
+// add-in (load it over a mailbox folder of .eml files and pass on the user's actions, typed one a
+// line on standard input).
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
 using System.Configuration.Install;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using System.Windows.Forms;
@@ -19,6 +22,7 @@ namespace MelreRa.Example
     {
         const string Usage = @"usage: MelreRa.Example.exe install /LicenseKey=KEY [/LicenseKeyGui=KEY]
        MelreRa.Example.exe uninstall
+       MelreRa.Example.exe register | unregister
        MelreRa.Example.exe outlook MAILBOX [/Version=16] [/Owner=ADDRESS]
 Outlook commands: select N [N...] | open N | click ID-OR-TAG | menu | backstage | list | folders | enter | escape | quit";
 
@@ -44,6 +48,13 @@ Outlook commands: select N [N...] | open N | click ID-OR-TAG | menu | backstage 
                         using (var file = File.OpenRead(StateFile)) Installer(args).Uninstall((IDictionary)new BinaryFormatter().Deserialize(file));
                         File.Delete(StateFile);
                         Console.WriteLine("Uninstalled.");
+                        return 0;
+                    case "register":
+                    case "unregister":
+                        // regasm calls the type's method marked [ComRegisterFunction] or [ComUnregisterFunction].
+                        var attribute = args[0] == "register" ? typeof(ComRegisterFunctionAttribute) : typeof(ComUnregisterFunctionAttribute);
+                        typeof(AddinModule).GetMethods(BindingFlags.Public | BindingFlags.Static).Single(m => m.IsDefined(attribute)).Invoke(null, new object[] { typeof(AddinModule) });
+                        Console.WriteLine(args[0] == "register" ? "Registered." : "Unregistered.");
                         return 0;
                     case "outlook":
                         if (args.Length > 1) return RunOutlook(args[1], Options(args));
