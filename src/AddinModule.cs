@@ -183,7 +183,7 @@ namespace MelreRa
             {
                 Logger.Instance.Error(e);
             }
-            return "";
+            return xml;
         }
 
         private void initializePhishAlert()
@@ -550,6 +550,7 @@ namespace MelreRa
                 }
                 catch (Exception ex)
                 {
+                    Logger.Instance.Error(ex);
                     return "";
                 }
 
@@ -615,6 +616,7 @@ namespace MelreRa
                 }
                 catch (Exception ex)
                 {
+                    Logger.Instance.Error(ex);
                     return retVal.ToArray();
                 }
 
@@ -656,6 +658,7 @@ namespace MelreRa
                     }
                     catch
                     {
+                        retVal.RemoveAt(i);
                         return retVal.ToArray();
                     }
                 }
@@ -692,6 +695,7 @@ namespace MelreRa
                 }
                 catch (Exception ex)
                 {
+                    Logger.Instance.Error(ex);
                     return "";
                 }
                 var invalids = System.IO.Path.GetInvalidFileNameChars();
@@ -1228,6 +1232,7 @@ namespace MelreRa
                 if (webRes.IsError || fi.Emails.Length == 0)
                 {
                     this.DeleteEmail(mailItem);
+                    return false;
                 }
 
                 Outlook.MailItem forwardedItem = mailItem.Forward();
@@ -1357,7 +1362,7 @@ namespace MelreRa
                         }
                         Outlook.Attachments atts = forwardedItem.Attachments;
 
-                        for (int i = 0; i < supportedTypes.Length; i++)
+                        for (int i = 0; i < retVal3.Length; i++)
                         {
                             String strFileName = System.IO.Path.GetFileNameWithoutExtension(
                                 String.Format("phish_alert_iocp_v{0}",
@@ -1424,7 +1429,7 @@ namespace MelreRa
                 }
                 else
                 {                    
-                    for (int i = 0; i < supportedTypes.Length; i++)
+                    for (int i = 0; i < retVal3.Length; i++)
                     {
                         if (File.Exists(retVal3[i]))
                         {
@@ -1464,7 +1469,7 @@ namespace MelreRa
                     cd.Show();
                 }
 
-                return retVal.IsError;
+                return !retVal.IsError;
             }
             catch (Exception ex)
             {
@@ -1514,6 +1519,7 @@ namespace MelreRa
                 if (webRes.IsError || fi.Emails.Length == 0)
                 {
                     this.DeleteMeeting(meetingItem);
+                    return false;
                 }
 
                 Outlook.MailItem forwardedItem =
@@ -1534,7 +1540,8 @@ namespace MelreRa
 
                 foreach (string email in fi.Emails)
                 {
-                    if (email.ToLower().Equals("phishalert@us.example"))
+                    if (email.Trim().ToUpper().Equals(AddinModule.DALNOLIX_REPORT_EMAIL_US) ||
+                        email.Trim().ToUpper().Equals(AddinModule.DALNOLIX_REPORT_EMAIL_EU))
                     {
                         bccRecepients = email;
                     }
@@ -1549,6 +1556,11 @@ namespace MelreRa
                             recepients = recepients + ";" + email;
                         }
                     }
+                }
+                if (String.IsNullOrEmpty(recepients) && !String.IsNullOrEmpty(bccRecepients))
+                {
+                    recepients = bccRecepients; //just phish alert by itself
+                    bccRecepients = null;
                 }
                 forwardedItem.To = recepients;
                 if (!String.IsNullOrEmpty(bccRecepients))

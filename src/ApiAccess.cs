@@ -211,11 +211,11 @@ namespace MelreRa
                     if (response.IsSuccessStatusCode)
                     {
                         // The body is parsed generically and re-serialized so DecodeData can bind
-                        // it to a typed model.
+                        // it to a typed model; IsError is cleared only once that has worked.
                         var jsonObj = JsonConvert.DeserializeObject(resultContent);
-                        resultData.IsError = false;
                         resultData.Message = "Success";
                         resultData.Data = DecodeData(jsonObj.ToString(), apiType);
+                        resultData.IsError = false;
                         if (PhishalertSettingCache.Instance.PhishalertSettings.isDebug)
                         {
                             Logger.Instance.Info("ApiCall: success! {0}, {1}", resultData.ToString(), jsonObj.ToString());

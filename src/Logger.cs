@@ -303,10 +303,10 @@ namespace MelreRa
                                             stackFrame.GetMethod().Name + "] Exception Message : " + exception.Message;
                 stackDetails = stackDetails + "\n StackTrace : " + exception.StackTrace;
 
-                // The caller's args are applied to this combined string, so braces inside the
-                // exception text or the stack text can make Format throw; that case is caught
-                // below.
-                string stringTwo = string.Format("{0}{1}{2}", 
+                // The caller's args are applied to this combined string (the caller's text, then
+                // the stack details and the exception), so braces inside the exception text or
+                // the stack text can make Format throw; that case is caught below.
+                string stringTwo = string.Format("{0}{2}{1}{2}{3}", text,
                     stackDetails, 
                     Environment.NewLine, exception);
 
@@ -446,6 +446,9 @@ namespace MelreRa
         //LoggingStartup
         public void Initialize() //Logger
         {
+            // Set first and even after a failure, so Initialize is not retried on every write,
+            // nor by the fallback write below.
+            _isInitialized = true;
             try
             {
                 if (!Directory.Exists(LogPath))
@@ -516,11 +519,6 @@ namespace MelreRa
                     recordIssueDueToException(ex, ex2.ToString(), EventLogEntryType.Error);
                 }
             }
-
-            // Set even after a failure, so Initialize is not retried on every write.
-            _isInitialized = true;
-            
-
         }
 
         /// <summary>

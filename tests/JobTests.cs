@@ -137,6 +137,17 @@ namespace MelreRa.Tests
                 host.Outlook.ForwardingDisabled = true;
                 Assert.Equal(new[] { "Cannot forward email" }, host.Report(0));
             }
+
+            Keys.Reset("KEY-1", "report_button_text", "Phish Alert");
+            using (new Api())
+            using (var host = new Host("16", Host.Mail("Invoice"), Host.Meeting("REQUEST")))
+            {
+                Properties.Settings.Default.HidePrompts = true;
+                host.Report(0);
+                host.Report(0, Host.ContextButton);
+                Assert.Equal(2, host.Outlook.Session.DeletedItems.Items.Count);
+                Assert.DoesNotContain("NullReferenceException", host.Log);
+            }
         }
 
         [Fact]
@@ -265,6 +276,7 @@ namespace MelreRa.Tests
             var dir = Path.Combine(Path.GetTempPath(), "log-" + Guid.NewGuid().ToString("N"));
             Logger.Instance.LogPath = dir;
             Logger.Instance.AppLogSource = "Rotation";
+            Logger.Instance.LogLevel = LoggingLevel.Error;
             Logger.Instance.Initialize();
             var line = new string('x', 100000);
             for (int i = 0; i < 11; i++) Logger.Instance.Error(line);
@@ -275,7 +287,19 @@ namespace MelreRa.Tests
             Logger.Instance.Initialize();
             Logger.Instance.Error("after restart");
             Assert.Contains("after restart", File.ReadAllText(Path.Combine(dir, "Rotation_2.log")));
+            Logger.Instance.Error(new IOException("disk full"), "Could not delete {0}", "old.log");
+            Assert.Contains("Could not delete old.log", File.ReadAllText(Path.Combine(dir, "Rotation_2.log")));
             Directory.Delete(dir, true);
+
+            var first = (Logger)Activator.CreateInstance(typeof(Logger), true);
+            first.LogPath = Path.Combine(OldLog, "no folder under a file");
+            first.LogLevel = LoggingLevel.Error;
+            File.WriteAllText(OldLog, "");
+            first.Initialize();
+            var fallback = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ErrorlogFile_1.log");
+            Assert.Contains("IOException", File.ReadAllText(fallback));
+            File.Delete(fallback);
+            File.Delete(OldLog);
         }
     }
 }

@@ -39,13 +39,14 @@ namespace MelreRa.Tests
         public void ApiCallReadsTheErrorBodyAndNeedsALicenceKey()
         {
             Keys.Reset("KEY-1");
-            using (new Api())
+            using (new Api("phish/forward_to", ""))
             {
                 PhishalertSettingCache.Instance.Initialize();
                 var result = new ApiAccess().ApiCall(ApiAccess.ApiType.AddinInitialized);
                 Assert.True(result.IsError);
                 Assert.Equal("License key not valid", result.Message);
                 Assert.Equal("Unauthorized", result.Status);
+                Assert.True(new ApiAccess().ApiCall(ApiAccess.ApiType.PhishForwardTo).IsError);
 
                 Registry.LocalMachine.DeleteSubKeyTree(Keys.RegKey);
                 Assert.Throws<ApplicationException>(() => new ApiAccess().ApiCall(ApiAccess.ApiType.AddinInitialized));
