@@ -223,8 +223,8 @@ namespace MelreRa
             }
             catch(Exception ex)
             {
-                string strAddndX = "Exception in Logger::WriteToLog() ::  " + ex.Message;
-                recordIssueDueToException(ex, strAddndX, EventLogEntryType.Error, true);
+                string errMsg = "Exception in Logger::WriteToLog() ::  " + ex.Message;
+                recordIssueDueToException(ex, errMsg, EventLogEntryType.Error, true);
             }
             finally
             {
@@ -237,8 +237,8 @@ namespace MelreRa
                 else
                 {
                     //didn't log! add to log app event log
-                    string strAddndX = "Could not obtain lock in WriteToLog() [SKIPPING]  " + message;
-                    EventLog(strAddndX, EventLogEntryType.Error, true);
+                    string errMsg = "Could not obtain lock in WriteToLog() [SKIPPING]  " + message;
+                    EventLog(errMsg, EventLogEntryType.Error, true);
                 }
                 
             }
@@ -289,8 +289,8 @@ namespace MelreRa
             }
             catch (Exception exceptionSecondary)
             {
-                string strAddndX = "Exception in Logger::Error-2() ::  " + exceptionSecondary.Message;
-                recordIssueDueToException(exception, strAddndX, EventLogEntryType.Error);
+                string errMsg = "Exception in Logger::Error-2() ::  " + exceptionSecondary.Message;
+                recordIssueDueToException(exception, errMsg, EventLogEntryType.Error);
             }
         }
         public void Error(Exception exception, string text, params object[] args)
@@ -306,20 +306,20 @@ namespace MelreRa
                 // The caller's args are applied to this combined string (the caller's text, then
                 // the stack details and the exception), so braces inside the exception text or
                 // the stack text can make Format throw; that case is caught below.
-                string stringTwo = string.Format("{0}{2}{1}{2}{3}", text,
+                string longText = string.Format("{0}{2}{1}{2}{3}", text,
                     stackDetails, 
                     Environment.NewLine, exception);
 
-                WriteMessage(LoggingLevel.Error, Assembly.GetCallingAssembly(), stringTwo, args);
+                WriteMessage(LoggingLevel.Error, Assembly.GetCallingAssembly(), longText, args);
                 
                 
             }
             catch (Exception exceptionSecondary)
             {
-                string surpriseException = "Exception in Logger::Error-3() \nLogging error:\n" + exceptionSecondary.Message + 
+                string errMsg = "Exception in Logger::Error-3() \nLogging error:\n" + exceptionSecondary.Message + 
                     "\nFinalMessage:\n";
 
-                recordIssueDueToException(exception, surpriseException, EventLogEntryType.Error);
+                recordIssueDueToException(exception, errMsg, EventLogEntryType.Error);
             }
         }
 
@@ -437,8 +437,8 @@ namespace MelreRa
             }
             catch (Exception ex)
             {
-                string strAddndX = "Exception in Logger::ManageLogFiles() ::  " + ex.Message;
-                EventLog(strAddndX, EventLogEntryType.Warning);
+                string errMsg = "Exception in Logger::ManageLogFiles() ::  " + ex.Message;
+                EventLog(errMsg, EventLogEntryType.Warning);
             }
             
         }
@@ -461,7 +461,7 @@ namespace MelreRa
                 _scrollOne = Path.Combine(LogPath, _scrollOne);
                 FileInfo fileInfoOne = new FileInfo(_scrollOne);
 
-                _scrollTwo = string.Format("{0}_2.log", AppLogSource).ToString();
+                _scrollTwo = string.Format("{0}_2.log", AppLogSource);
                 _scrollTwo = Path.Combine(LogPath, _scrollTwo);
                 FileInfo fileInfoTwo = new FileInfo(_scrollTwo);
 
@@ -547,8 +547,8 @@ namespace MelreRa
             }
             catch (Exception exceptionX)
             {
-                String strAddndX = "Exception in Logger::AppEvent() ::  " + exceptionX.Message;
-                recordIssueDueToException(exceptionX, strAddndX, EventLogEntryType.Error);
+                String errMsg = "Exception in Logger::AppEvent() ::  " + exceptionX.Message;
+                recordIssueDueToException(exceptionX, errMsg, EventLogEntryType.Error);
             }
         }
 
