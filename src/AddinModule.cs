@@ -1220,7 +1220,7 @@ namespace MelreRa
                 {
                     fromEmailAddress = mailItem.Session.CurrentUser.AddressEntry.GetExchangeUser().PrimarySmtpAddress;
                 }
-                catch (Exception eee) { }
+                catch (Exception) { }
             }
                 
             bool retVal = false;
@@ -1291,13 +1291,13 @@ namespace MelreRa
 
                 forwardedItem.HTMLBody = mailItem.HTMLBody;
 
-                string retVal2 = "";
+                string emlPath = "";
 
-                String[] retVal3 = new string[0];
+                String[] exportedPaths = new string[0];
                 if (!PhishalertSettingCache.Instance.PhishalertSettings.isMultiFormat)
                 {                    
-                    retVal2 = ExportToEML(mailItem);
-                    if (String.IsNullOrEmpty(retVal2))
+                    emlPath = ExportToEML(mailItem);
+                    if (String.IsNullOrEmpty(emlPath))
                     {
                         System.Windows.Forms.MessageBox.Show("There was an error exporting the source mail to an EML file.",
                                                              "Application Error",
@@ -1321,7 +1321,7 @@ namespace MelreRa
                             System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()))
                             + PhishalertSettingCache.Instance.PhishalertSettings.File_Extension;
 
-                        atts.Add(retVal2, Outlook.OlAttachmentType.olByValue, 1, strFileName);
+                        atts.Add(emlPath, Outlook.OlAttachmentType.olByValue, 1, strFileName);
 
                         forwardedItem.Send();
                         Marshal.ReleaseComObject(atts);
@@ -1341,8 +1341,8 @@ namespace MelreRa
                 }
                 else
                 {                        
-                    retVal3 = this.ExportToMultipleFormats(mailItem);
-                    if (retVal3 == null || retVal3.Length == 0)
+                    exportedPaths = this.ExportToMultipleFormats(mailItem);
+                    if (exportedPaths == null || exportedPaths.Length == 0)
                     {
                         System.Windows.Forms.MessageBox.Show("There was an error exporting the source mail to an EML file.",
                                                              "Application Error",
@@ -1362,7 +1362,7 @@ namespace MelreRa
                         }
                         Outlook.Attachments atts = forwardedItem.Attachments;
 
-                        for (int i = 0; i < retVal3.Length; i++)
+                        for (int i = 0; i < exportedPaths.Length; i++)
                         {
                             String strFileName = System.IO.Path.GetFileNameWithoutExtension(
                                 String.Format("phish_alert_iocp_v{0}",
@@ -1381,7 +1381,7 @@ namespace MelreRa
                             {
                                 fileNameToSave = strFileName;
                             }
-                            atts.Add(retVal3[i], Outlook.OlAttachmentType.olByValue, 1, fileNameToSave);
+                            atts.Add(exportedPaths[i], Outlook.OlAttachmentType.olByValue, 1, fileNameToSave);
                         }
 
                         forwardedItem.Send();
@@ -1418,24 +1418,24 @@ namespace MelreRa
                 retVal = true;
                 if (!PhishalertSettingCache.Instance.PhishalertSettings.isMultiFormat)
                 {                                        
-                    if (File.Exists(retVal2))
+                    if (File.Exists(emlPath))
                     {
                         try
                         {
-                            File.Delete(retVal2);
+                            File.Delete(emlPath);
                         }
                         catch { }
                     }
                 }
                 else
                 {                    
-                    for (int i = 0; i < retVal3.Length; i++)
+                    for (int i = 0; i < exportedPaths.Length; i++)
                     {
-                        if (File.Exists(retVal3[i]))
+                        if (File.Exists(exportedPaths[i]))
                         {
                             try
                             {
-                                File.Delete(retVal3[i]);
+                                File.Delete(exportedPaths[i]);
                             }
                             catch { }
                         }
@@ -1501,13 +1501,13 @@ namespace MelreRa
                 fromEmailAddress = unforwardedItem.SendUsingAccount.SmtpAddress;
                 Marshal.ReleaseComObject(unforwardedItem);
             }
-            catch (Exception exp)
+            catch (Exception)
             {
                 try
                 {
                     fromEmailAddress = meetingItem.Session.CurrentUser.AddressEntry.GetExchangeUser().PrimarySmtpAddress;
                 }
-                catch (Exception eee) { }
+                catch (Exception) { }
             }
 
             bool retVal = false;
@@ -1535,8 +1535,6 @@ namespace MelreRa
                 string subPrefix = fi.SubjectPrefix;
                 string recepients = null;
                 string bccRecepients = null;
-
-                string fiJoin = string.Join("; ", fi.Emails);
 
                 foreach (string email in fi.Emails)
                 {
@@ -1571,8 +1569,8 @@ namespace MelreRa
                 forwardedItem.BodyFormat = OlBodyFormat.olFormatHTML;
                 forwardedItem.Body = meetingItem.Body;
 
-                string retVal2 = ExportToEML(meetingItem);
-                if (String.IsNullOrEmpty(retVal2))
+                string emlPath = ExportToEML(meetingItem);
+                if (String.IsNullOrEmpty(emlPath))
                 {
                     System.Windows.Forms.MessageBox.Show("There was an error exporting the source mail to an EML file.",
                                                          "Application Error",
@@ -1592,7 +1590,7 @@ namespace MelreRa
                         }
                     }
                     Outlook.Attachments atts = forwardedItem.Attachments;
-                    atts.Add(retVal2, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+                    atts.Add(emlPath, System.Type.Missing, System.Type.Missing, System.Type.Missing);
                     forwardedItem.Send();
                     Marshal.ReleaseComObject(atts);
                 }
@@ -1625,11 +1623,11 @@ namespace MelreRa
                 }
                 retVal = true;
                 
-                if (File.Exists(retVal2))
+                if (File.Exists(emlPath))
                 {
                     try
                     {
-                        File.Delete(retVal2);
+                        File.Delete(emlPath);
                     }
                     catch { }
                 }
