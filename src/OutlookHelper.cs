@@ -75,13 +75,12 @@ namespace MelreRa
                     // CurVer's default value looks like "Outlook.Application.16", and the text
                     // after the last dot ("16") is returned. A missing value falls back to
                     // "Outlook.Application.9".
-                    var S = clsRootKey.GetValue("", "Outlook.Application.9").ToString();
+                    var progId = clsRootKey.GetValue("", "Outlook.Application.9").ToString();
                     clsRootKey.Close();
-                    var var = S.LastIndexOf(".");
-                    if (var >= 0)
+                    var lastDot = progId.LastIndexOf(".");
+                    if (lastDot >= 0)
                     {
-                        S = S.Remove(0, (var + 1));
-                        return Convert.ToString(S);
+                        return progId.Remove(0, (lastDot + 1));
                     }
                 }
             }
