@@ -131,7 +131,7 @@ namespace MelreRa
                     default:
                         throw new ApplicationException("Api Type not valid!");
                 }
-                Logger.Instance.Info("ApiCall: api_path: {0} web_method: {1}", api_path, web_method.ToString());
+                Logger.Instance.Info("ApiCall: api_path: {0} web_method: {1}", api_path, web_method);
                 // The path is resolved against the base URI, so a base without a trailing slash
                 // has its last segment replaced.
                 var uri = new Uri(api_url, api_path);
